@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// Raycasts every frame to size the beam. Hits go to onHit and, when seperateDamage is set, also to

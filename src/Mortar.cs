@@ -18,7 +18,7 @@ public class Mortar : Turret {
         // totalT ≈ 0.54 s.
         var t1 = Mathf.Sqrt(2 * MaxHeight / Mathf.Abs(Physics.gravity.y));
         var t2 = Mathf.Sqrt(2 * (SpawnPoint.position.y + MaxHeight - GroundY) / Mathf.Abs(Physics.gravity.y));
-        vY = MaxHeight / t1;
+        vY = 2 * MaxHeight / t1;
         totalT = t1 + t2;
     }
 

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class TurretManager : MonoBehaviour {
+
+    public static TurretManager Instance;
+
+    public LayerMask HitMask;
+    public Sprite SelectedSprite, NormalSprite, DisableSprite;
+    public float SwitchCd = 2;
+    public List<Turret> Turrets;
+    public List<Sprite> Sprites;
+
+    private int current = -1;
+
+    void Awake() {
+        Instance = this;
+    }
+
+    public static Transform SpawnProjectile(Transform prefab, Vector3 pos, Quaternion rot, Transform parent = null) {
+        var t = (Transform)(parent != null ? Instantiate(prefab, pos, rot, parent) : Instantiate(prefab, pos, rot));
+        t.gameObject.SetActive(true);
+        t.SendMessage("OnSpawned");
+        return t;
+    }
+
+    public static void DespawnProjectile(Transform t) {
+        t.SendMessage("OnDespawned");
+        Destroy(t.gameObject);
+    }
+
+    public static Sprite GetSprite(int id, int level) {
+        return Instance.Sprites[id * 3 + level - 1];
+    }
+
+    public static void SwitchTurret(int id, int level, bool byPlayer) {
+        var turrets = Instance.Turrets;
+        for (int i = 0; i < turrets.Count; i++) {
+            if (i != id) turrets[i].gameObject.SetActive(false);
+        }
+        if (id != -1) {
+            turrets[id].vital = TurretData.GetVital((TurretType)id, level);
+            turrets[id].gameObject.SetActive(true);
+        }
+        Instance.current = id;
+        if (byPlayer) TutorialManager.OnTurretSwitch();
+    }
+
+    public static int GetCurrentTurretId() {
+        return Instance.current;
+    }
+}
