@@ -295,7 +295,7 @@ public static partial class Program
 		tut.Bottom.name = "TutorialBottom";
 		Off(tut.Arrow).gameObject.AddComponent<UIFollowTarget>();
 		Off(tut.Hand).gameObject.AddComponent<Animator>();
-		tut.Main.gameObject.AddComponent<Image>();
+		Off(tut.Main).gameObject.AddComponent<Image>();
 		Load<TutorialManager>("TutorialManager", scene).Panel = tut;
 
 		scene.gameObject.SetActive(true);

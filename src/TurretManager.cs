@@ -26,6 +26,8 @@ public class TurretManager : MonoBehaviour {
 
     public static void DespawnProjectile(Transform t) {
         t.SendMessage("OnDespawned");
+        // As a pool would: off at once, so a despawned beam reports no more hits this frame.
+        t.gameObject.SetActive(false);
         Destroy(t.gameObject);
     }
 

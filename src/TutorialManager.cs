@@ -18,6 +18,7 @@ public class TutorialManager : MonoBehaviour
 	static readonly (string hook, Action<TutorialPanel> show)[] steps = {
 		("LevelStart", p => {
 			p.gameObject.SetActive(true);
+			p.Main.gameObject.SetActive(true);
 			p.ShowArrowFllowEnemy(FindObjectsOfType<EnemyController>()[0]);
 			p.ShowDialogStep0();
 		}),

@@ -1,4 +1,4 @@
-// Stand-in for FORGE3D's F3DTime: repeating and counted timers, ticked in its Update.
+// Stand-in for the effects pack's F3DTime: repeating and counted timers, ticked in its Update.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -16,7 +16,7 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "td-tests");
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "td-tests-" + Environment.ProcessId);
 		PlayerPrefs.DeleteAll();
 		Application.logMessageReceived += OnLog;
 		Program.BuildGame();

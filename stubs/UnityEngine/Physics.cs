@@ -72,9 +72,10 @@ namespace UnityEngine
 
 		internal void Move(float dt)
 		{
-			if (useGravity)
-				velocity += Physics.gravity * dt;
-			transform.position += velocity * dt;
+			// Exact for constant gravity, so a shell lands where its flight time says.
+			Vector3 g = useGravity ? Physics.gravity : Vector3.zero;
+			transform.position += velocity * dt + g * (dt * dt / 2);
+			velocity += g * dt;
 		}
 	}
 
