@@ -160,7 +160,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Write(message, LogType.Log, "");
-		public static void LogWarning(object message) => Write(message, LogType.Warning, "");
 		public static void LogError(object message) => Write(message, LogType.Error, "");
 		// As Unity does, an exception thrown by a script is logged and the frame goes on.
 		internal static void Exception(System.Exception x) => Write(x.GetType().FullName + ": " + x.Message, LogType.Exception, x.StackTrace);
@@ -185,7 +184,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) => D[key] = value;
 		public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static void SetString(string key, string value) => D[key] = value;
-		public static bool HasKey(string key) => D.ContainsKey(key);
 
 		public static void DeleteAll()
 		{

@@ -71,7 +71,6 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public Color GetPixel(int x, int y) => px[y * width + x];
 
 		public byte[] EncodeToPNG()
 		{

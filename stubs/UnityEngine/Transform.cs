@@ -23,11 +23,9 @@ namespace UnityEngine
 		}
 
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
 
 		public Transform parent { get => p; set => SetParent(value); }
-		public Transform root => p == null ? this : p.root;
 		public int childCount => kids.Count;
 		public Transform GetChild(int index) => kids[index];
 
