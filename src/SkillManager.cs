@@ -23,7 +23,7 @@ public class SkillManager : MonoBehaviour {
     /// </summary>
     public static void StartSkill(int id, int level, Vector3 pos, Quaternion rot, List<EnemyController> enemies) {
         if (id == 5) {
-            var wall = (Transform)Instantiate(Instance.WallPrefab, pos, rot);
+            var wall = Instantiate(Instance.WallPrefab, pos, rot);
             GameManager.Instance.Wall = wall;
             Destroy(wall.gameObject, SkillData.GetDurationById(5, level));
         } else {

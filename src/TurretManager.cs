@@ -18,7 +18,7 @@ public class TurretManager : MonoBehaviour {
     }
 
     public static Transform SpawnProjectile(Transform prefab, Vector3 pos, Quaternion rot, Transform parent = null) {
-        var t = (Transform)(parent != null ? Instantiate(prefab, pos, rot, parent) : Instantiate(prefab, pos, rot));
+        var t = Instantiate(prefab, pos, rot, parent);
         t.gameObject.SetActive(true);
         t.SendMessage("OnSpawned");
         return t;

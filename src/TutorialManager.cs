@@ -74,7 +74,7 @@ public class TutorialManager : MonoBehaviour
 	public static void Skip() {
 		TutorialPanel p = Instance.Panel;
 		p.ResetAll();
-		p.Arrow.gameObject.SetActive(false);
+		p.HideArrow();
 		p.Hand.gameObject.SetActive(false);
 		p.Dialog.gameObject.SetActive(false);
 		p.gameObject.SetActive(false);
