@@ -187,6 +187,9 @@ public static partial class Program
 
 		var hm = Load<HudManager>("HudManager", scene);
 		hm.GameCamera = Re(hm.GameCamera, cam);
+		// The UI camera maps a screen point onto the canvas, where UI objects sit at their screen point.
+		At(hm.UICamera, 640, 360, -100).orthographic = true;
+		hm.UICamera.orthographicSize = 360;
 		Load<F3DTime>("F3DTime", scene);
 		canvas = Obj("Canvas", scene).transform;
 

@@ -23,7 +23,11 @@ public class TutorialTests : GameTest
 	public void NewUserDoingWhatEachDialogSaysWalksEveryStepThenPlaysWithSavedLoadout()
 	{
 		Step("call ChapterSelect OnStartBtnClick", "點擊敵人", "", "Arrow");
-		Assert.NotNull(p.Arrow.GetComponent<UIFollowTarget>().Target.parent.GetComponent<EnemyController>());
+		var hud = p.Arrow.GetComponent<UIFollowTarget>().Target;
+		Assert.NotNull(hud.parent.GetComponent<EnemyController>());
+		Run("wait 0.5");
+		var seen = Camera.main.WorldToScreenPoint(hud.position);
+		Assert.True(Mathf.Abs(p.Arrow.position.x - seen.x) < 1 && Mathf.Abs(p.Arrow.position.y - seen.y) < 1);
 		Step("touch Enemy1 3", "點擊施放技能", "Skill1", "Arrow");
 		Step("click Skill1", "藍色", "Turret2", "Arrow");
 		Step("click Turret2", "藍魔火箭炮", "", "");

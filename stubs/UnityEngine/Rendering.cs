@@ -10,6 +10,8 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60;
+		public bool orthographic;
+		public float orthographicSize = 5;
 		public RenderTexture targetTexture;
 		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 
@@ -18,18 +20,20 @@ namespace UnityEngine
 		int W => targetTexture != null ? targetTexture.width : Screen.width;
 		int H => targetTexture != null ? targetTexture.height : Screen.height;
 		public float aspect => (float)W / H;
-		float Tan => MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+		// Half the height of the view at depth z.
+		float Half(float z) => orthographic ? orthographicSize : MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
 
 		// The point at depth z (along forward) seen at a screen point, in camera space.
-		Vector3 Local(Vector3 s, float z) => new Vector3((2 * s.x / W - 1) * Tan * aspect * z, (2 * s.y / H - 1) * Tan * z, z);
+		Vector3 Local(Vector3 s, float z) => new Vector3((2 * s.x / W - 1) * Half(z) * aspect, (2 * s.y / H - 1) * Half(z), z);
 
-		public Ray ScreenPointToRay(Vector3 pos) => new Ray(transform.position, transform.rotation * Local(pos, 1));
+		public Ray ScreenPointToRay(Vector3 pos) => orthographic ? new Ray(ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0)), transform.forward)
+			: new Ray(transform.position, transform.rotation * Local(pos, 1));
 		public Vector3 ScreenToWorldPoint(Vector3 position) => transform.position + transform.rotation * Local(position, position.z);
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			var l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			return new Vector3((l.x / (l.z * Tan * aspect) + 1) * W / 2, (l.y / (l.z * Tan) + 1) * H / 2, l.z);
+			return new Vector3((l.x / (Half(l.z) * aspect) + 1) * W / 2, (l.y / Half(l.z) + 1) * H / 2, l.z);
 		}
 
 		internal void Render()
