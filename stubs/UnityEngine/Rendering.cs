@@ -26,8 +26,7 @@ namespace UnityEngine
 		// The point at depth z (along forward) seen at a screen point, in camera space.
 		Vector3 Local(Vector3 s, float z) => new Vector3((2 * s.x / W - 1) * Half(z) * aspect, (2 * s.y / H - 1) * Half(z), z);
 
-		public Ray ScreenPointToRay(Vector3 pos) => orthographic ? new Ray(ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0)), transform.forward)
-			: new Ray(transform.position, transform.rotation * Local(pos, 1));
+		public Ray ScreenPointToRay(Vector3 pos) => new Ray(transform.position, transform.rotation * Local(pos, 1));
 		public Vector3 ScreenToWorldPoint(Vector3 position) => transform.position + transform.rotation * Local(position, position.z);
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
