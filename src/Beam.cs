@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Raycasts every frame to size the beam. Hits go to onHit and, when seperateDamage is set, also to
-/// the beam's own damage-over-time.
+/// Raycasts every frame to size the beam. Hits, and misses with no collider, go to onHit and, when
+/// seperateDamage is set, also to the beam's own damage-over-time.
 /// </summary>
 public class Beam : MonoBehaviour
 {
@@ -106,6 +106,13 @@ public class Beam : MonoBehaviour
 
 			if((bool)rayImpact)
 				rayImpact.position = transform.position + transform.forward * beamLength;			
+
+			// A miss, with no collider, stops the damage on the enemy that left the beam.
+			if(seperateDamage)
+				OnHit(hitPoint);
+
+			if(onHit != null)
+				onHit(hitPoint);
 		}
 
 		if((bool)rayMuzzle)
@@ -156,9 +163,9 @@ public class Beam : MonoBehaviour
 	// seperate damage
 	void OnHit(RaycastHit hit)
 	{
-		EnemyController ec = hit.collider.gameObject.GetComponent<EnemyController>();
+		EnemyController ec = hit.collider == null ? null : hit.collider.gameObject.GetComponent<EnemyController>();
 		// The same enemy keeps its running Damage, so ticks are not reset each frame. A new enemy
-		// restarts it, and a non-enemy collider stops it.
+		// restarts it, and a non-enemy collider or a miss stops it.
 		if(currentEc == null && ec != null || (currentEc != null && ec != null && currentEc != ec))
 		{
 			currentEc = ec;

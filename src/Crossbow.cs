@@ -57,14 +57,20 @@ public class Crossbow : Turret
 	void SpawnTwoProjectile(Vector3 veclocity, bool disableSound = false)
 	{
 		Transform t1 = SpawnOneProjectile(veclocity, true);
-		// Turning about world up by 2 and -2 degrees and then rebuilding velocity from the new
-		// forward replaces the passed velocity, giving a 4-degree fan.
-		t1.Rotate(Vector3.up, 2, Space.World);
-		t1.GetComponent<Rigidbody>().velocity = t1.forward * vital.ProjectileVelocity;
+		if(t1 != null)
+		{
+			// Turning about world up by 2 and -2 degrees and then rebuilding velocity from the new
+			// forward replaces the passed velocity, giving a 4-degree fan.
+			t1.Rotate(Vector3.up, 2, Space.World);
+			t1.GetComponent<Rigidbody>().velocity = t1.forward * vital.ProjectileVelocity;
+		}
 
 		Transform t2 = SpawnOneProjectile(veclocity, true);
-		t2.Rotate(Vector3.up, -2, Space.World);
-		t2.GetComponent<Rigidbody>().velocity = t2.forward * vital.ProjectileVelocity;
+		if(t2 != null)
+		{
+			t2.Rotate(Vector3.up, -2, Space.World);
+			t2.GetComponent<Rigidbody>().velocity = t2.forward * vital.ProjectileVelocity;
+		}
 
 		if(!disableSound)
 		{

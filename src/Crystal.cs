@@ -81,13 +81,19 @@ public class Crystal : Turret
 	void SpawnTwoProjectile(Vector3 firePoint, Vector3 veclocity, bool disableSound = false)
 	{
 		Transform t1 = SpawnOneProjectile(firePoint, veclocity, true);
-		t1.Rotate(Vector3.up, 2, Space.World);
-		t1.GetComponent<Rigidbody>().velocity = t1.forward * vital.ProjectileVelocity;
+		if(t1 != null)
+		{
+			t1.Rotate(Vector3.up, 2, Space.World);
+			t1.GetComponent<Rigidbody>().velocity = t1.forward * vital.ProjectileVelocity;
+		}
 
 
 		Transform t2 = SpawnOneProjectile(firePoint, veclocity, true);
-		t2.Rotate(Vector3.up, -2, Space.World);
-		t2.GetComponent<Rigidbody>().velocity = t2.forward * vital.ProjectileVelocity;
+		if(t2 != null)
+		{
+			t2.Rotate(Vector3.up, -2, Space.World);
+			t2.GetComponent<Rigidbody>().velocity = t2.forward * vital.ProjectileVelocity;
+		}
 
 		if(!disableSound)
 		{

@@ -82,14 +82,20 @@ public class FireTurret : Turret
     void SpawnTwoProjectile(Vector3 firePoint, Vector3 veclocity, bool disableSound = false)
     {
         var e = SpawnOneProjectile(firePoint, veclocity, true);
-        // Turned 3.5° about world up, with velocity recomputed from the new forward, so the pair
-        // spreads 7° apart.
-        e.Rotate(Vector3.up, 3.5f, Space.World);
-        e.GetComponent<Rigidbody>().velocity = e.forward * vital.ProjectileVelocity;
+        if (e != null)
+        {
+            // Turned 3.5° about world up, with velocity recomputed from the new forward, so the pair
+            // spreads 7° apart.
+            e.Rotate(Vector3.up, 3.5f, Space.World);
+            e.GetComponent<Rigidbody>().velocity = e.forward * vital.ProjectileVelocity;
+        }
 
         var f = SpawnOneProjectile(firePoint, veclocity, true);
-        f.Rotate(Vector3.up, -3.5f, Space.World);
-        f.GetComponent<Rigidbody>().velocity = f.forward * vital.ProjectileVelocity;
+        if (f != null)
+        {
+            f.Rotate(Vector3.up, -3.5f, Space.World);
+            f.GetComponent<Rigidbody>().velocity = f.forward * vital.ProjectileVelocity;
+        }
 
         if (!disableSound)
         {

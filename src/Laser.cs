@@ -63,10 +63,6 @@ public class Laser : Turret {
         // On the first frame, or after a target change, the turret snaps to the aim; otherwise it
         // turns smoothly at Time.deltaTime * 5.
         if (beam1 == null || nextFrameSnap) {
-            if (beam1 == null) {
-                AudioManager.SpawnFx(Open);
-                loop = AudioManager.SpawnFx(Loop);
-            }
             RotatePart.rotation = toRotation;
             nextFrameSnap = false;
         } else {
@@ -79,6 +75,9 @@ public class Laser : Turret {
         if (beam1 != null) return;
         beam1 = TurretManager.SpawnProjectile(Projectile, SpawnPoint1.position, Quaternion.identity, SpawnPoint1);
         if (beam1 == null) return;
+        // Sounds start with the beam, so a spawn that fails does not restart them every frame.
+        AudioManager.SpawnFx(Open);
+        loop = AudioManager.SpawnFx(Loop);
         beam1.localRotation = Quaternion.identity;
         beam1.GetComponent<Beam>().onHit = OnHit;
         // The beam gets vital so it can apply damage on its own, without a Damage coroutine here.
@@ -95,7 +94,7 @@ public class Laser : Turret {
     }
     
     private void OnHit(RaycastHit hit) {
-        var ec = hit.collider.gameObject.GetComponent<EnemyController>();
+        var ec = hit.collider == null ? null : hit.collider.gameObject.GetComponent<EnemyController>();
         // A change of target, or losing it, only sets the snap flag, so the next Fire jumps
         // straight onto the new aim.
         if ((currentEc == null && ec != null) || (currentEc != null && ec != null && currentEc != ec)) {

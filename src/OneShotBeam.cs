@@ -235,6 +235,8 @@ public class OneShotBeam : MonoBehaviour
                                             new Vector2(Time.time * UVTime + this.initialBeamOffset, 0));
 
         this.beamLength += this.Speed * Time.deltaTime;
+        if (this.beamLength > MaxBeamLength)
+            this.beamLength = MaxBeamLength;
         UpdateLength(this.beamLength);
     }
 

@@ -56,10 +56,6 @@ public class Plasma : Turret {
         // On the first frame of a beam, or right after the beam's target changed, the turret snaps
         // straight to the aim. Otherwise it turns smoothly at Time.deltaTime * 5.
         if (beam == null || nextFrameSnap) {
-            if (beam == null) {
-                AudioManager.SpawnFx(Open);
-                loop = AudioManager.SpawnFx(Loop);
-            }
             RotatePart.rotation = toRotation;
             nextFrameSnap = false;
         } else {
@@ -72,12 +68,15 @@ public class Plasma : Turret {
         if (beam != null) return;
         beam = TurretManager.SpawnProjectile(Projectile, SpawnPoint.position, Quaternion.identity, SpawnPoint);
         if (beam == null) return;
+        // Sounds start with the beam, so a spawn that fails does not restart them every frame.
+        AudioManager.SpawnFx(Open);
+        loop = AudioManager.SpawnFx(Loop);
         beam.localRotation = Quaternion.identity;
         beam.GetComponent<Beam>().onHit = OnHit;
     }
     
     private void OnHit(RaycastHit hit) {
-        var ec = hit.collider.gameObject.GetComponent<EnemyController>();
+        var ec = hit.collider == null ? null : hit.collider.gameObject.GetComponent<EnemyController>();
         // The damage loop restarts only when the target changes. Repeated hits on the same enemy
         // leave the running loop alone.
         if ((currentEc == null && ec != null) || (currentEc != null && ec != null && currentEc != ec)) {

@@ -190,9 +190,10 @@ public class TurretPanel : MonoBehaviour
             TurretTransforms[i].gameObject.SetActive(false);
         }
 
-        // Example: id 2 at level 3 gives 2 * 3 + 2 = 8. Level 0 shows the level 1 model.
+        // Example: id 2 at level 3 gives 2 * 3 + 2 = 8. Level 0 shows the level 1 model, unless the
+        // turret cannot be unlocked yet.
         int index = SelectedTurret * 3 + (level == 0 ? 0 : level - 1);
-        TurretTransforms[index].gameObject.SetActive(true);
+        TurretTransforms[index].gameObject.SetActive(show);
 
         AudioManager.SpawnFx(SwitchSound);
 

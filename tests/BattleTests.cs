@@ -36,6 +36,16 @@ public class BattleTests : GameTest
 		Input.SetMouseButton(0, true);
 	}
 
+	// The enemy steps out of the beam while the touch is on open sky, so the beam hits nothing.
+	static void LeaveTheBeam(EnemyController e)
+	{
+		Input.mousePosition = new Vector3(640, 719, 0);
+		e.transform.position += Vector3.right * 3;
+		float hp = e.Hp;
+		Run("wait 0.5");
+		Assert.Equal(hp, e.Hp);
+	}
+
 	static int Count<T>() where T : Object
 	{
 		return Object.FindObjectsOfType<T>().Length;
@@ -202,6 +212,9 @@ public class BattleTests : GameTest
 		Assert.Equal(z + 0.5f * (1 - v.SpeedDown), e.transform.position.z, 3);
 		Run("wait 2");
 		Assert.Null(e.GetComponent<SpeedDown>());
+		Hold();
+		Run("wait 0.2");
+		LeaveTheBeam(e);
 	}
 
 	[Fact]
@@ -231,6 +244,7 @@ public class BattleTests : GameTest
 		Assert.Equal(beams, shown.Length);
 		Assert.All(shown, b => Assert.Equal(b.transform.position.z - 12.5f, b.GetComponentsInChildren<LineRenderer>()[0].GetPosition(1).z, 1)); // to the front face
 		Assert.Equal(100 - beams * 10 * v.DamagePer01 * v.CriticalDamage, E().Hp, 3);
+		LeaveTheBeam(E());
 		Run("call FightPanel OnPauseBtnClick");
 		Run("wait 0.1");
 		Assert.Equal(0, Count<Beam>());
