@@ -88,7 +88,7 @@ public class Beam : MonoBehaviour
 				lr.SetPosition(1, new Vector3(0, 0, beamLength));
 
 			adjustedBeamLength = beamLength * (beamScale / 10);
-			if((bool)rayImpact)
+			if(rayImpact)
 				rayImpact.position = hitPoint.point - transform.forward * 0.5f;
 
 			// Called every frame; OnHit only restarts Damage when the struck enemy changes.
@@ -104,7 +104,7 @@ public class Beam : MonoBehaviour
 			foreach(LineRenderer lr in lineRenderers)
 				lr.SetPosition(1, new Vector3(0, 0, beamLength));
 
-			if((bool)rayImpact)
+			if(rayImpact)
 				rayImpact.position = transform.position + transform.forward * beamLength;			
 
 			// A miss, with no collider, stops the damage on the enemy that left the beam.
@@ -115,7 +115,7 @@ public class Beam : MonoBehaviour
 				onHit(hitPoint);
 		}
 
-		if((bool)rayMuzzle)
+		if(rayMuzzle)
 			rayMuzzle.position = transform.position + transform.forward * 0.1f;
 
 		foreach(LineRenderer lr in lineRenderers)

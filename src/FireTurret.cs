@@ -24,11 +24,11 @@ public class FireTurret : Turret
     {
         this.OnBeginFire();
 
-        var v = ClampFirePoint(point);
+        var firePoint = ClampFirePoint(point);
 
         Rotate(point);
 
-        SpawnSpawnEffect(v, SpawnPoint);
+        SpawnSpawnEffect(firePoint, SpawnPoint);
         FireAnim.SetBool("Fire", true);
 
         SpawnProjectile(point);
@@ -36,8 +36,7 @@ public class FireTurret : Turret
 
     void SpawnProjectile(Vector3 point)
     {
-        Vector3 v = ClampFirePoint(point);
-        Vector3 firePoint = v;
+        Vector3 firePoint = ClampFirePoint(point);
         Vector3 veclocity = SpawnPoint.forward * vital.ProjectileVelocity;
 
         // Only levels 1 to 3 fire. Each plays one sound, because the nested spawns pass
@@ -81,20 +80,20 @@ public class FireTurret : Turret
 
     void SpawnTwoProjectile(Vector3 firePoint, Vector3 veclocity, bool disableSound = false)
     {
-        var e = SpawnOneProjectile(firePoint, veclocity, true);
-        if (e != null)
+        var t1 = SpawnOneProjectile(firePoint, veclocity, true);
+        if (t1 != null)
         {
             // Turned 3.5° about world up, with velocity recomputed from the new forward, so the pair
             // spreads 7° apart.
-            e.Rotate(Vector3.up, 3.5f, Space.World);
-            e.GetComponent<Rigidbody>().velocity = e.forward * vital.ProjectileVelocity;
+            t1.Rotate(Vector3.up, 3.5f, Space.World);
+            t1.GetComponent<Rigidbody>().velocity = t1.forward * vital.ProjectileVelocity;
         }
 
-        var f = SpawnOneProjectile(firePoint, veclocity, true);
-        if (f != null)
+        var t2 = SpawnOneProjectile(firePoint, veclocity, true);
+        if (t2 != null)
         {
-            f.Rotate(Vector3.up, -3.5f, Space.World);
-            f.GetComponent<Rigidbody>().velocity = f.forward * vital.ProjectileVelocity;
+            t2.Rotate(Vector3.up, -3.5f, Space.World);
+            t2.GetComponent<Rigidbody>().velocity = t2.forward * vital.ProjectileVelocity;
         }
 
         if (!disableSound)

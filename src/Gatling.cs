@@ -27,7 +27,7 @@ public class Gatling : Turret
         {
             var ray = Camera.main.ScreenPointToRay(pos);
             RaycastHit rh;
-            if (Physics.Raycast(ray, out rh, 100, (int)TurretManager.Instance.HitMask))
+            if (Physics.Raycast(ray, out rh, 100, TurretManager.Instance.HitMask))
             {
                 var ec = rh.collider.gameObject.GetComponent<EnemyController>();
                 if (ec != null)

@@ -53,7 +53,7 @@ public class TutorialPanel : MonoBehaviour
 	private Transform Skill2Parent;
 
 	private Transform TurretButtonParent;
-	private Transform AcidButtonParent;
+	private Transform CrystalButtonParent;
 
 	private Transform SecondTurretDropAreaParent;
 
@@ -75,7 +75,7 @@ public class TutorialPanel : MonoBehaviour
 		Skill2Parent = Skill2.parent;
 
 		TurretButtonParent = TurretButton.parent;
-		AcidButtonParent = CrystalButton.parent;
+		CrystalButtonParent = CrystalButton.parent;
 
 		SecondTurretDropAreaParent = SecondTurretDropArea.parent;
 
@@ -329,7 +329,7 @@ public class TutorialPanel : MonoBehaviour
 		Skill2.SetParent(Skill2Parent);
 
 		TurretButton.SetParent(TurretButtonParent);
-		CrystalButton.SetParent(AcidButtonParent);
+		CrystalButton.SetParent(CrystalButtonParent);
 
 		SecondTurretDropArea.SetParent(SecondTurretDropAreaParent);
 
